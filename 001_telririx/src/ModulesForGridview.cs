@@ -1,0 +1,70 @@
+using System;
+using System.Web;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// Finds the page and row in a paged grid whose LinkButton text matches a given value.
+/// </summary>
+public class ModulesForGridview
+{
+    private int _NewPageIndex;
+    private int _NewRowIndex;
+    private string _ErrrorMessage;
+
+    public virtual int NewPageIndex
+    {
+        get {return _NewPageIndex;}
+        set { _NewPageIndex = value;}
+    }
+    public virtual int NewRowIndex
+    {
+        get { return _NewRowIndex; }
+        set { _NewRowIndex = value; }
+    }
+
+    public virtual string ErrrorMessage
+    {
+        get { return _ErrrorMessage; }
+        set { _ErrrorMessage =  value; }
+    }
+    
+	public void GetNewIndexofSelectedRow(GridView gv,string SelectedValue, string columnId)
+	{
+        try
+        {
+            if (SelectedValue.Length > 0)
+            {
+                // Each page is rebound in turn, so the grid is left on the last page searched.
+                for (int i = 0; i < gv.PageCount; i++)
+                {
+                    gv.PageIndex = i;
+                    gv.DataBind();
+
+                    foreach (GridViewRow gvr in gv.Rows)
+                    {
+                        if (((LinkButton)gvr.FindControl(columnId)).Text.Trim().ToString() == SelectedValue.Trim())
+                        {
+                            NewPageIndex = i;
+                            NewRowIndex = gvr.RowIndex;
+                            break;
+                        }
+
+                    }
+
+                    // The outer loop stops only when NewPageIndex is -1 after a page; the search
+                    // does not set -1 itself, so the caller's starting value decides this. Errors,
+                    // including a row without the named LinkButton, are swallowed.
+                    if (NewPageIndex != -1) { break; }
+                }
+            }
+
+        }
+        catch (Exception)
+        {
+        }
+
+	}
+
+    
+
+}
