@@ -8,7 +8,7 @@ using System.Web.UI.WebControls;
 using System.Data.Common;
 using System.Data.SqlTypes;
 using System.Globalization;
-using Sam3_Controls;
+using telririx;
 using System.Configuration.Internal;
 
 public class PhoenixUtils

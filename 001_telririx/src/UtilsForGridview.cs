@@ -209,10 +209,10 @@ public class UtilsForGridview
                     control.Controls.Remove(current);
                     control.Controls.AddAt(i, new LiteralControl(HttpUtility.HtmlEncode(((TextBox)current).Text)));
                 }
-                else if (current is Sam3_Controls.CodeListDropDown)
+                else if (current is telririx.CodeListDropDown)
                 {
                     control.Controls.Remove(current);
-                    control.Controls.AddAt(i, new LiteralControl(((Sam3_Controls.CodeListDropDown)current).SelectedItem.Text));
+                    control.Controls.AddAt(i, new LiteralControl(((telririx.CodeListDropDown)current).SelectedItem.Text));
                 }
 
             }

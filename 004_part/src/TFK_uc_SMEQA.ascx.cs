@@ -21,7 +21,7 @@ public class TFK_uc_SMEQA : System.Web.UI.UserControl
     protected LinkButton lbt_QuestionToSME;
     protected Panel pn_AuditorAction;
     protected AjaxControlToolkit.ModalPopupExtender mpe_pn_Response;
-    protected HtmlIframe iframe_TFK_SMEQA_PopUp;
+    protected HtmlContainerControl iframe_TFK_SMEQA_PopUp;
     protected Button bt_CloseSMEQA;
     protected Panel pn_SMEQA;
 

@@ -72,7 +72,7 @@ namespace ASP {
         /// Auto-generated field.
         /// To modify move field declaration from designer file to code-behind file.
         /// </remarks>
-        protected global::Sam3_Controls.CodeListDropDown cldd_PlatformNo;
+        protected global::telririx.CodeListDropDown cldd_PlatformNo;
         
         /// <summary>
         /// bt_Search control.

@@ -13,7 +13,7 @@ public class AssignAudit : System.Web.UI.Page, System.Web.SessionState.IRequires
     protected Label lbl_MenuTitle;
     protected Panel pn_MenuTitle;
     protected telririx.PhoenixSqlDataSource sql_ddMonth;
-    protected Sam3_Controls.CodeListDropDown cldd_SampleType;
+    protected telririx.CodeListDropDown cldd_SampleType;
     protected DropDownList dd_Month;
     protected Label lbl_ClaimID;
     protected TextBox tb_ClaimID;

@@ -423,9 +423,9 @@ namespace telririx
                             {
                                 cellText = ((Label)control).Text;
                             }
-                            else if (control is Sam3_Controls.CodeListDropDown)
+                            else if (control is telririx.CodeListDropDown)
                             {
-                                cellText = ((Sam3_Controls.CodeListDropDown)control).SelectedItem.Text;
+                                cellText = ((telririx.CodeListDropDown)control).SelectedItem.Text;
                             }
                         }
                         if (row.RowType == DataControlRowType.Header)
