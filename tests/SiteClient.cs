@@ -27,6 +27,12 @@ namespace SAM3.Tests
             http.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0.6099.71 Safari/537.36");
         }
 
+        public void SetUserAgent(string userAgent)
+        {
+            http.DefaultRequestHeaders.Remove("User-Agent");
+            http.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", userAgent);
+        }
+
         /// <summary>Requests a page and follows redirects; Html holds the last answer.</summary>
         public string Get(string path, bool follow = true)
         {

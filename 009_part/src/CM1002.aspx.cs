@@ -256,7 +256,7 @@ public partial class CM1002 : System.Web.UI.Page
         {
             Result = "Firefox : " + BrowserType.Split(new[] { "Firefox/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("rv") > -1)
+        else if (BrowserType.IndexOf("rv:") > -1)
         {
             Result = "Internet Explorer : " + BrowserType.Split(new[] { "rv:" }, StringSplitOptions.None)[1].Split('.')[0];
         }
