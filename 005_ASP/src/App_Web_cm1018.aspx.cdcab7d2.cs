@@ -380,9 +380,7 @@ namespace ASP {
                 Panel3.Visible = false;
                 lbl_Result.Visible = false;
             } catch (Exception ex) {
-                // The error text shows a different handler name than the method it comes from, so
-                // it cannot be used to trace which method failed.
-                lbl_ErrorMessage.Text = "cldd_PlatformNo_SelectedIndexChanged:" + ex.Message;
+                lbl_ErrorMessage.Text = "bt_Search_Command:" + ex.Message;
             }
         }
     }
