@@ -347,3 +347,12 @@ BEGIN
     WHERE LookUpCategory = @Category AND CurrentStatus = 1 ORDER BY SortOrder;
 END
 GO
+CREATE PROCEDURE smart.example_ClaimFigures
+AS
+BEGIN
+    SELECT ClaimID, CONCAT('$', ClaimAmount) AS Amount,
+           CONCAT(ROUND(100.0 * ClaimAmount / (SELECT SUM(ClaimAmount) FROM smart.sam3_Claim), 1), '%') AS Share
+    FROM smart.sam3_Claim
+    ORDER BY ClaimID;
+END
+GO

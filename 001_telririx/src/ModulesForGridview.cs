@@ -32,6 +32,8 @@ public class ModulesForGridview
 	{
         try
         {
+            NewPageIndex = -1;
+            NewRowIndex = -1;
             if (SelectedValue.Length > 0)
             {
                 // Each page is rebound in turn, so the grid is left on the last page searched.
@@ -51,9 +53,9 @@ public class ModulesForGridview
 
                     }
 
-                    // The outer loop stops only when NewPageIndex is -1 after a page; the search
-                    // does not set -1 itself, so the caller's starting value decides this. Errors,
-                    // including a row without the named LinkButton, are swallowed.
+                    // NewPageIndex stays -1 until the value is found, so the search stops at the page
+                    // that holds it. Errors, including a row without the named LinkButton, are
+                    // swallowed.
                     if (NewPageIndex != -1) { break; }
                 }
             }

@@ -64,9 +64,7 @@ public class UtilsForGridview
                             }
                             else if (isPercentage)
                             {
-                                // Two characters are removed here, so "12.5%" becomes "12.". That
-                                // still parses as 12.
-                                value = value.Substring(0, value.Length - 2);
+                                value = value.Substring(0, value.Length - 1);
                             }
 
                             total += System.Convert.ToDouble(value.Trim());

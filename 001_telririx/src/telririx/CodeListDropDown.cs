@@ -99,19 +99,18 @@ namespace telririx
                     parameters.Add(new SqlParameter("@HeaderText", HeaderText));
                 }
 
-                // The show-all row has value 0. Because each branch assigns SQLString rather than
-                // appending, a show-all row replaces any header row built above it.
+                // The show-all row has value 0 and follows any header row built above it.
                 if (samShowAllSelectionEnabled == true)
                 {
                     if (samShowAllText == null || samShowAllText == "")
                     {
-                        SQLString = string.Format("SELECT '-- Select All --' As {0}, '0' As {1} UNION ", this.DataTextField, this.DataValueField);
+                        SQLString += string.Format("SELECT '-- Select All --' As {0}, '0' As {1} UNION ", this.DataTextField, this.DataValueField);
                     }
                 }
 
                 if (samShowAllSelectionEnabled == true && samShowAllText != null && samShowAllText != "")
                 {
-                    SQLString = string.Format("SELECT @ShowAllText As {0}, '0' As {1} UNION ", this.DataTextField, this.DataValueField);
+                    SQLString += string.Format("SELECT @ShowAllText As {0}, '0' As {1} UNION ", this.DataTextField, this.DataValueField);
                     parameters.Add(new SqlParameter("@ShowAllText", ShowAllText));
                 }
 

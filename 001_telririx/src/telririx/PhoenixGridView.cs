@@ -118,10 +118,13 @@ namespace telririx
                         {
                             string val = (row.Cells[indexOfColumn].Text == "") ? "0" : row.Cells[indexOfColumn].Text;
 
-                            
+                            // As in the total branch, button cells are read from their LinkButton.
+                            if (row.Cells[indexOfColumn].Controls.Count > 0 &&
+                                row.Cells[indexOfColumn].Controls[0] is LinkButton)
+                            {
+                                val = ((LinkButton)row.Cells[indexOfColumn].Controls[0]).Text;
+                            }
 
-                            // Unlike the total branch, this reads only cell text, so averages of
-                            // LinkButton cells see their empty cell text as zero.
                             if (isNumeric(val, System.Globalization.NumberStyles.Float))
                             {
                                 FooterRow.Cells[indexOfColumn].Text = Convert.ToString(Convert.ToDecimal(FooterRow.Cells[indexOfColumn].Text)
