@@ -3,21 +3,24 @@
 #                 fastcgi-mono-server4 and nginx on 127.0.0.1 and prints the site's address.
 # ./run.sh test   the same, then runs all tests and stops the services.
 # ./run.sh stop   stops the services.
-# Ports: SAM_PORT (site, 8080), SAM_FCGI_PORT (9000), SAM_SQL_PORT (14330; web.config's
-# connection strings name the same port).
+# Ports: SAM_PORT (site, 8080), SAM_FCGI_PORT (9000), SAM_SQL_PORT (14330) and SAM_SMTP_PORT
+# (2525); web.config names the same SQL and SMTP ports.
 set -euo pipefail
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="$ROOT/.run"
 PORT="${SAM_PORT:-8080}"
 FCGI_PORT="${SAM_FCGI_PORT:-9000}"
 SQL_PORT="${SAM_SQL_PORT:-14330}"
+SMTP_PORT="${SAM_SMTP_PORT:-2525}"
 export MONO_IOMAP=all
 
 install() {
     if ! command -v mono >/dev/null || ! command -v fastcgi-mono-server4 >/dev/null \
-        || ! command -v nginx >/dev/null || ! ldconfig -p | grep -q libgdiplus; then
+        || ! command -v nginx >/dev/null || ! ldconfig -p | grep -q libgdiplus \
+        || ! /usr/bin/python3 -c "import aiosmtpd" 2>/dev/null; then
         apt-get update -qq
-        DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel mono-fastcgi-server4 nginx-light libgdiplus >/dev/null
+        DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel mono-fastcgi-server4 nginx-light libgdiplus \
+            python3-aiosmtpd >/dev/null
     fi
     (cd "$ROOT/web" && npm install --no-audit --no-fund --loglevel=error)
 }
@@ -37,7 +40,7 @@ wait_port() {
 
 stop() {
     [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
-    for name in fastcgi sqlserver; do
+    for name in fastcgi sqlserver smtp; do
         [ -f "$RUN/$name.pid" ] && kill "$(cat "$RUN/$name.pid")" 2>/dev/null || true
         rm -f "$RUN/$name.pid"
     done
@@ -45,12 +48,16 @@ stop() {
 
 start() {
     stop
-    mkdir -p "$RUN/tmp" /tmp/sam3-mail
+    mkdir -p "$RUN/tmp" /tmp/sam3-mail/cur /tmp/sam3-mail/new /tmp/sam3-mail/tmp
     cd "$ROOT"
     dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll "$SQL_PORT" db/schema.sql db/sample.sql \
         >"$RUN/sqlserver.log" 2>&1 &
     echo $! >"$RUN/sqlserver.pid"
+    /usr/bin/python3 -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" -c aiosmtpd.handlers.Mailbox /tmp/sam3-mail \
+        >"$RUN/smtp.log" 2>&1 &
+    echo $! >"$RUN/smtp.pid"
     wait_port "$SQL_PORT"
+    wait_port "$SMTP_PORT"
     fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:"$FCGI_PORT" \
         >"$RUN/fastcgi.log" 2>&1 &
     echo $! >"$RUN/fastcgi.pid"

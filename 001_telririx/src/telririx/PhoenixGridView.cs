@@ -227,6 +227,24 @@ namespace telririx
             base.OnRowCreated(e);
         }
 
+        /// <summary>
+        /// The grid's own header row. Mono's GridView returns the first header-type row of the
+        /// table, which is the export bar added above it.
+        /// </summary>
+        public override GridViewRow HeaderRow
+        {
+            get
+            {
+                GridViewRow header = base.HeaderRow;
+                if (header == null || header.CssClass != "excelRow") return header;
+                foreach (Control row in header.Parent.Controls)
+                {
+                    if (row != header && row is GridViewRow && ((GridViewRow)row).RowType == DataControlRowType.Header) return (GridViewRow)row;
+                }
+                return null;
+            }
+        }
+
         private void sub_AddExcelButtons()
         {
             if (ShowExcel)
