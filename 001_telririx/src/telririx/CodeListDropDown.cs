@@ -99,7 +99,7 @@ namespace telririx
                     parameters.Add(new SqlParameter("@HeaderText", HeaderText));
                 }
 
-                // The show-all row has value 0 and follows any header row built above it.
+                // The show-all row has value 0 and is added to any header row built above it.
                 if (samShowAllSelectionEnabled == true)
                 {
                     if (samShowAllText == null || samShowAllText == "")
