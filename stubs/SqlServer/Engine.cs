@@ -50,12 +50,13 @@ namespace SqlServer
         private readonly Dictionary<string, Procedure> procedures = new Dictionary<string, Procedure>(StringComparer.OrdinalIgnoreCase);
         public readonly object Gate = new object();
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        private const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
 
         public Engine()
         {
             db = new SqliteConnection("Data Source=:memory:");
             db.Open();
-            db.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv));
+            db.CreateFunction("getdate", () => DateTime.Now.ToString(DateFormat, Inv));
             using (var cmd = new SqliteCommand("ATTACH DATABASE ':memory:' AS smart", db)) cmd.ExecuteNonQuery();
         }
 
@@ -163,16 +164,15 @@ namespace SqlServer
                     }
                     var r = new Result { Names = new List<string>(), DeclTypes = new List<string>() };
                     for (int i = 0; i < reader.FieldCount; i++) r.Names.Add(reader.GetName(i));
-                    while (reader.Read())
+                    // Declared types are read on the first row, where expressions have a value type too.
+                    bool more = reader.Read();
+                    for (int i = 0; i < reader.FieldCount; i++) r.DeclTypes.Add(DeclType(reader, i));
+                    for (; more; more = reader.Read())
                     {
-                        if (r.Rows.Count == 0)
-                            for (int i = 0; i < reader.FieldCount; i++) r.DeclTypes.Add(DeclType(reader, i));
                         var row = new object[reader.FieldCount];
                         for (int i = 0; i < row.Length; i++) row[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
                         r.Rows.Add(row);
                     }
-                    if (r.Rows.Count == 0)
-                        for (int i = 0; i < reader.FieldCount; i++) r.DeclTypes.Add(DeclType(reader, i));
                     r.Count = r.Rows.Count;
                     results.Add(r);
                 }
@@ -272,14 +272,14 @@ namespace SqlServer
                 if (t.StartsWith("FLOAT") || t.StartsWith("REAL") || t.StartsWith("DEC") || t.StartsWith("NUMERIC") || t.Contains("MONEY"))
                     return value is string ? double.Parse(s, Inv) : Convert.ToDouble(value, Inv);
                 if (t.Contains("DATE") || t.Contains("TIME"))
-                    return (value is DateTime d ? d : DateTime.Parse(s, Inv)).ToString("yyyy-MM-dd HH:mm:ss.fff", Inv);
+                    return (value is DateTime d ? d : DateTime.Parse(s, Inv)).ToString(DateFormat, Inv);
             }
             catch (FormatException)
             {
                 throw new SqlError(8114, "Error converting data type nvarchar to " + type.ToLowerInvariant() + ".");
             }
             if (value is byte[]) return value;
-            return value is bool bs ? (bs ? "1" : "0") : value is DateTime dt ? dt.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv) : Convert.ToString(value, Inv);
+            return value is bool bs ? (bs ? "1" : "0") : value is DateTime dt ? dt.ToString(DateFormat, Inv) : Convert.ToString(value, Inv);
         }
 
         private static object ToSqlite(object value)
@@ -288,11 +288,11 @@ namespace SqlServer
             {
                 case null: return DBNull.Value;
                 case bool b: return b ? 1L : 0L;
-                case DateTime d: return d.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv);
+                case DateTime d: return d.ToString(DateFormat, Inv);
                 case decimal m: return (double)m;
                 case Guid g: return g.ToString();
                 case TimeSpan ts: return ts.ToString();
-                case DateTimeOffset o: return o.ToString("yyyy-MM-dd HH:mm:ss.fff zzz", Inv);
+                case DateTimeOffset o: return o.ToString(DateFormat + " zzz", Inv);
                 default: return value;
             }
         }

@@ -224,11 +224,15 @@ namespace SqlServer
                         { int len = UShort(); Pos += 5; return new[] { type, len }; }
                     case 0x22: case 0x23: case 0x63:
                         { Pos += 4; if (type != 0x22) Pos += 5; return new[] { type, -1 }; }
+                    case 0x28:
+                        return new[] { type, 0 };
                     default:
+                        if (FixedLength(type) < 0) throw new SqlError(8016, "The stand-in does not read parameters of TDS type 0x" + type.ToString("X2") + ".");
                         return new[] { type, FixedLength(type) };
                 }
             }
 
+            /// <summary>The value length of a fixed-length type; -1 for the others.</summary>
             private static int FixedLength(int type)
             {
                 switch (type)
@@ -238,7 +242,7 @@ namespace SqlServer
                     case 0x34: return 2;
                     case 0x38: case 0x3A: case 0x3B: case 0x7A: return 4;
                     case 0x3C: case 0x3D: case 0x3E: case 0x7F: return 8;
-                    default: throw new SqlError(8016, "The stand-in does not read parameters of TDS type 0x" + type.ToString("X2") + ".");
+                    default: return -1;
                 }
             }
 
@@ -268,8 +272,7 @@ namespace SqlServer
                     data = Take(len);
                 }
                 else if (type == 0x1F) return null;
-                else if (type >= 0x30 && type <= 0x7F && type != 0x6A && type != 0x6C && type != 0x24 && type != 0x26 &&
-                         type != 0x68 && type != 0x6D && type != 0x6E && type != 0x6F && type != 0x62 && type != 0x63)
+                else if (FixedLength(type) > 0)
                     data = Take(ti[1]);
                 else
                 {
