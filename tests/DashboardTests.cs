@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Text;
 using Xunit;
 
 namespace SAM3.Tests
@@ -30,11 +28,7 @@ namespace SAM3.Tests
             Assert.Contains("id='navbarDropdownMenuLink' data-toggle='dropdown' aria-haspopup='true' aria-expanded='false'>SAM3</a>", site.Html);
             Assert.Contains("E2E Audit Transfer", site.Html);
 
-            var request = new HttpRequestMessage(HttpMethod.Post, new Uri(new Uri(SiteClient.BaseUrl), "DashboardPage.aspx/sub_SetCookies"))
-            {
-                Content = new StringContent("{\"app\":\"ACCLAIM\"}", Encoding.UTF8, "application/json")
-            };
-            new HttpClient(new HttpClientHandler { CookieContainer = site.Cookies }).SendAsync(request).Wait();
+            site.PageMethod("DashboardPage.aspx/sub_SetCookies", "{\"app\":\"ACCLAIM\"}");
             site.Get("DashboardPage.aspx");
 
             Assert.Contains("data-toggle='dropdown' aria-haspopup='true' aria-expanded='false'>ACCLAIM</a>", site.Html);
@@ -48,14 +42,10 @@ namespace SAM3.Tests
         {
             var site = new SiteClient().SignIn(1);
             long before = Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM smart.sys_AccessLog"));
-            var request = new HttpRequestMessage(HttpMethod.Post, new Uri(new Uri(SiteClient.BaseUrl), "DashboardPage.aspx/sub_LogAccess"))
-            {
-                Content = new StringContent("{\"userNo\":\"1\",\"menuTitle\":\"Assign Audit\"}", Encoding.UTF8, "application/json")
-            };
-            request.Headers.Add("User-Agent", "Mozilla/5.0 Firefox/115.0");
-            var response = new HttpClient(new HttpClientHandler { CookieContainer = site.Cookies }).SendAsync(request).Result;
+            site.SetUserAgent("Mozilla/5.0 Firefox/115.0");
+            site.PageMethod("DashboardPage.aspx/sub_LogAccess", "{\"userNo\":\"1\",\"menuTitle\":\"Assign Audit\"}");
 
-            Assert.True(response.IsSuccessStatusCode);
+            Assert.True(site.Last.IsSuccessStatusCode);
             Assert.Equal(before + 1, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM smart.sys_AccessLog")));
             var row = Db.Query("SELECT UserNo, MenuTitle, Browser FROM smart.sys_AccessLog ORDER BY AccessNo DESC").Rows[0];
             Assert.Equal("1|Assign Audit|Firefox : 115", row[0] + "|" + row[1] + "|" + row[2]);

@@ -48,6 +48,15 @@ namespace SAM3.Tests
             return Html;
         }
 
+        /// <summary>Calls a page's [WebMethod] with a JSON body, as ASP.NET AJAX's PageMethods do.</summary>
+        public string PageMethod(string path, string json)
+        {
+            return Send(new HttpRequestMessage(HttpMethod.Post, new Uri(new Uri(BaseUrl), path))
+            {
+                Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json")
+            }, false);
+        }
+
         public string Path { get { return Last.RequestMessage.RequestUri.AbsolutePath; } }
 
         public SiteClient SignIn(int userNo)
