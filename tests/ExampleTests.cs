@@ -4,6 +4,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Web;
 using Xunit;
 
 namespace SAM3.Tests
@@ -107,6 +109,28 @@ namespace SAM3.Tests
             Assert.Equal("ClaimFigures.doc", site.Last.Content.Headers.ContentDisposition.FileName);
             Assert.Contains("mso-page-orientation:landscape;", site.Html);
             Assert.Matches("<div class=Section1>.*<td>C1003</td>.*</div></body>", site.Html.Replace("\n", ""));
+        }
+
+        [Fact]
+        public void GridExportHoldsTheTableAloneWhileThePageIsStillLoading()
+        {
+            var site = Open();
+            var cookies = site.Cookies.GetCookies(new Uri(SiteClient.BaseUrl));
+            for (int i = 0; i < 12; i++)
+            {
+                // What a browser still fetches for the page just opened: its Q to SME frame and the site's icon.
+                string frame = HttpUtility.HtmlDecode(Regex.Match(site.Html, "src=\"(TFK_SMEQA_PopUp[^\"]*)\"").Groups[1].Value);
+                var loading = new[] { frame, "favicon.ico" }.Select(path => Task.Run(() =>
+                {
+                    var browser = new SiteClient();
+                    browser.Cookies.Add(cookies);
+                    return browser.Get(path);
+                })).ToArray();
+                site.PostBack(button: "bt_GridToExcel");
+                Task.WaitAll(loading);
+                Assert.Matches("^<table[^>]*>(?s:.*)</table>$", site.Html.Trim());
+                site.Get("Example.aspx?UC=C1001&AS=1&JT=20&VM=Edit");
+            }
         }
 
         [Fact]

@@ -295,6 +295,12 @@ public class PhoenixUtils
             }
             UtilsForGridview.ExportToExcel(gv, filename);
         }
+        catch (System.Threading.ThreadAbortException)
+        {
+            // .NET raises Response.End's abort again after the catch below; Mono does not always (after
+            // its thread served a 404, say), and the page would then render into the download.
+            throw;
+        }
         catch (Exception)
         {
         }
