@@ -171,18 +171,28 @@ namespace SAM3.Tests
         }
 
         [Fact]
-        public void MailGoesToTheUsersAddressWithCopyAndFooter()
+        public void MailGoesToTheUsersAddressOrElseToTheSenderWithCopyAndFooter()
         {
             var site = Open();
-            var started = DateTime.Now.AddSeconds(-1);
-            site.PostBack(new Dictionary<string, string> { { "tb_MailUserNo", "2" } }, button: "bt_SendMail");
-            Assert.Equal("Mail sent.", site.Text("lbl_Mail"));
-            var file = new DirectoryInfo("/tmp/sam3-mail/new").GetFiles().Where(f => f.LastWriteTime >= started).OrderBy(f => f.LastWriteTime).Last();
-            string mail = File.ReadAllText(file.FullName);
-            Assert.Matches("(?m)^To: .*bob.jones@example.com", mail);
-            Assert.Matches("(?m)^Cc: .*alice.smith@example.com", mail);
-            Assert.Contains("Subject: SAM3 example", mail);
-            Assert.Contains("Please do not respond to this e-mail message", mail.Replace("=\r\n", "").Replace("=\n", ""));
+            Func<string, string> send = userNo =>
+            {
+                var before = Directory.GetFiles("/tmp/sam3-mail/new");
+                site.PostBack(new Dictionary<string, string> { { "tb_MailUserNo", userNo } }, button: "bt_SendMail");
+                Assert.Equal("Mail sent.", site.Text("lbl_Mail"));
+                string mail = File.ReadAllText(Directory.GetFiles("/tmp/sam3-mail/new").Except(before).Single());
+                Assert.Matches("(?m)^Cc: .*alice.smith@example.com", mail);
+                Assert.Contains("Please do not respond to this e-mail message", mail.Replace("=\r\n", "").Replace("=\n", ""));
+                return mail;
+            };
+
+            string toUser = send("2");
+            Assert.Matches("(?m)^To: .*bob.jones@example.com", toUser);
+            Assert.Contains("Subject: SAM3 example", toUser);
+
+            // User 99 has no address: the mail goes to web.config's sender, flagged in the subject.
+            string toSender = send("99");
+            Assert.Matches("(?m)^To: .*sam3@example.com", toSender);
+            Assert.Contains("Subject: [Receiver Email Address Not Found] SAM3 example", toSender);
         }
 
         [Fact]

@@ -11,6 +11,9 @@ public class UtilForMail
     public static void SendMail(string FromAddress, string ToUserNo, string Subject, string Body, bool IsBodyHtml)
     {
         MailMessage message = new MailMessage();
+        // .NET's MailMessage takes From from web.config's <smtp from>; Mono's leaves it null.
+        if (message.From == null)
+            message.From = new MailAddress(((System.Net.Configuration.SmtpSection)System.Configuration.ConfigurationManager.GetSection("system.net/mailSettings/smtp")).From);
         SmtpClient smtp = new SmtpClient();
 
         string ToAddress = Get_ToAddress(ToUserNo);
