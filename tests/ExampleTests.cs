@@ -12,10 +12,12 @@ namespace SAM3.Tests
 {
     public class ExampleTests
     {
+        private const string ExamplePage = "Example.aspx?UC=C1001&AS=1&JT=20&VM=Edit";
+
         private static SiteClient Open()
         {
             var site = new SiteClient().SignIn(1);
-            site.Get("Example.aspx?UC=C1001&AS=1&JT=20&VM=Edit");
+            site.Get(ExamplePage);
             return site;
         }
 
@@ -129,7 +131,7 @@ namespace SAM3.Tests
                 site.PostBack(button: "bt_GridToExcel");
                 Task.WaitAll(loading);
                 Assert.Matches("^<table[^>]*>(?s:.*)</table>$", site.Html.Trim());
-                site.Get("Example.aspx?UC=C1001&AS=1&JT=20&VM=Edit");
+                site.Get(ExamplePage);
             }
         }
 
