@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace SAM3.Tests
@@ -13,12 +16,22 @@ namespace SAM3.Tests
             Assert.Contains("Bob Jones", site.Html);
             Assert.Contains("&nbsp;Audit", site.Html);
             Assert.Contains("&nbsp;Library", site.Html);
-            Assert.Contains("<a class='dropdown-item' menuNo=1 href='CM1018.aspx?MenuTitle=E2E Audit Transfer'>E2E Audit Transfer</a>", site.Html);
-            Assert.Contains("href='Example.aspx?UC=C1001&AS=1&JT=20&VM=Edit&MenuTitle=Control Examples'", site.Html);
+            Assert.Contains("<a class='dropdown-item' menuNo=1 href='CM1018.aspx?MenuTitle=E2E+Audit+Transfer'>E2E Audit Transfer</a>", site.Html);
+            Assert.Contains("href='Example.aspx?UC=C1001&AS=1&JT=20&VM=Edit&MenuTitle=Control+Examples'", site.Html);
             Assert.Contains("<a class='nav-link' href='SessionClear.aspx'>Logout</a>", site.Html);
             // Bob has only SAM3 pages: the app is SAM3 and there is no app menu.
             Assert.Contains("<a class='navbar-brand'>SAM3</a>", site.Html);
             Assert.DoesNotContain("Claim Audit Assignment", site.Html);
+
+            Db.Execute("UPDATE smart.sam_Master_UserList SET FullName = 'Bob <b>Jones</b>' WHERE UserNo = 2");
+            try
+            {
+                Assert.Contains("<span class='nav-link active' href='#'>Bob &lt;b&gt;Jones&lt;/b&gt;</span>", new SiteClient().SignIn(2).Html);
+            }
+            finally
+            {
+                Db.Execute("UPDATE smart.sam_Master_UserList SET FullName = 'Bob Jones' WHERE UserNo = 2");
+            }
         }
 
         [Fact]
@@ -79,14 +92,30 @@ namespace SAM3.Tests
         [Fact]
         public void MaintenanceWindowCallsShowMaintenanceModalAndLimitsTheMenu()
         {
-            Db.Execute("INSERT INTO smart.sys_Maintenance (StartDate, EndDate, MaintenanceHtml, MaintenanceJavascript) VALUES (@s, @e, '<b>Down at 6 PM</b>', 'console.log(1)')",
-                "@s", DateTime.Now.AddHours(-1), "@e", DateTime.Now.AddHours(1));
+            const string html = "<b class='warning'>Down at 6 PM</b>", script = "console.log('down')";
+            Db.Execute("INSERT INTO smart.sys_Maintenance (StartDate, EndDate, MaintenanceHtml, MaintenanceJavascript) VALUES (@s, @e, @html, @script)",
+                "@s", DateTime.Now.AddHours(-1), "@e", DateTime.Now.AddHours(1), "@html", html, "@script", script);
             try
             {
                 var site = new SiteClient().SignIn(1);
-                Assert.Contains("showMaintenanceModal('<b>Down at 6 PM</b>','console.log(1)');", site.Html);
+                // Both arguments are whole JavaScript string literals that read back as stored.
+                var call = Regex.Match(site.Html, @"showMaintenanceModal\('((?:[^'\\]|\\.)*)','((?:[^'\\]|\\.)*)'\);");
+                Assert.True(call.Success, "no showMaintenanceModal call with two string literals");
+                Assert.Equal(html, Regex.Unescape(call.Groups[1].Value));
+                Assert.Equal(script, Regex.Unescape(call.Groups[2].Value));
                 Assert.DoesNotContain("E2E Audit Transfer", site.Html);
                 Assert.Contains("Logout", site.Html);
+
+                // Requests in flight together each keep their own maintenance state.
+                int fullMenus = 0;
+                var browsers = Enumerable.Range(0, 8).Select(i => new SiteClient().SignIn(1)).Select(browser => new Thread(() =>
+                {
+                    for (int i = 0; i < 100; i++)
+                        if (browser.Get("DashboardPage.aspx").Contains("E2E Audit Transfer")) Interlocked.Increment(ref fullMenus);
+                })).ToList();
+                browsers.ForEach(browser => browser.Start());
+                browsers.ForEach(browser => browser.Join());
+                Assert.Equal(0, fullMenus);
             }
             finally
             {

@@ -41,8 +41,17 @@ public class DashboardPage : System.Web.UI.Page, System.Web.SessionState.IRequir
         }
     }
 
-    private static string UserNo = "0";
-    private static bool IsMaintenance = false;
+    // Kept per request: a static field would be shared by every user's request.
+    private static string UserNo
+    {
+        get { return (string)HttpContext.Current.Items["DashboardPage.UserNo"] ?? "0"; }
+        set { HttpContext.Current.Items["DashboardPage.UserNo"] = value; }
+    }
+    private static bool IsMaintenance
+    {
+        get { return Equals(HttpContext.Current.Items["DashboardPage.IsMaintenance"], true); }
+        set { HttpContext.Current.Items["DashboardPage.IsMaintenance"] = value; }
+    }
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -244,7 +253,7 @@ public class DashboardPage : System.Web.UI.Page, System.Web.SessionState.IRequir
                             <a class='nav-link' href='{webPage}'>{menuTitle}</a>
                         </li>");
 
-                usernameAndLogout.Replace("{userName}", Session["SAMUserName"].ToString());
+                usernameAndLogout.Replace("{userName}", HttpUtility.HtmlEncode(Session["SAMUserName"].ToString()));
                 usernameAndLogout.Replace("{webPage}", menuWebpage);
                 usernameAndLogout.Replace("{menuTitle}", menuTitle);
                 
@@ -274,10 +283,11 @@ public class DashboardPage : System.Web.UI.Page, System.Web.SessionState.IRequir
                 string queryParam = menuWebpage.IndexOf("?") > -1 ? "&" : "?";
 
                 StringBuilder sbSideList = new StringBuilder(
-              @"<a class='dropdown-item' menuNo={menuNo} href='{webPage}{queryParamChar}MenuTitle={menuTitle}'>{menuTitle}</a>");
+              @"<a class='dropdown-item' menuNo={menuNo} href='{webPage}{queryParamChar}MenuTitle={menuTitleParam}'>{menuTitle}</a>");
 
                 sbSideList.Replace("{webPage}", menuWebpage);
                 sbSideList.Replace("{queryParamChar}", queryParam);
+                sbSideList.Replace("{menuTitleParam}", HttpUtility.UrlEncode(menuTitle));
                 sbSideList.Replace("{menuTitle}", menuTitle);
                 sbSideList.Replace("{menuNo}", navParent);
                 sbNav.Append(sbSideList);
@@ -421,7 +431,7 @@ public class DashboardPage : System.Web.UI.Page, System.Web.SessionState.IRequir
                currentPage,
                typeof(Page),
                Guid.NewGuid().ToString(),
-               "showMaintenanceModal('" + maintenanceHtml + "','" + maintenanceJavascript + "');",
+               "showMaintenanceModal('" + HttpUtility.JavaScriptStringEncode(maintenanceHtml) + "','" + HttpUtility.JavaScriptStringEncode(maintenanceJavascript) + "');",
                true);
         }
 
