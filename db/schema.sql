@@ -320,7 +320,8 @@ BEGIN
     SELECT u.UserNo, u.FullName,
            (SELECT COUNT(*) FROM smart.sam3_E2E_Audit a WHERE a.AuditorNo = u.UserNo) AS Audits,
            (SELECT COUNT(*) FROM smart.sam3_Claim c WHERE c.AuditorNo = u.UserNo) AS Claims,
-           0 AS Errors
+           0 AS Errors,
+           (SELECT SUM(ClaimAmount) FROM smart.sam3_Claim c WHERE c.AuditorNo = u.UserNo) AS Amount
     FROM smart.sam_Master_UserList u
     ORDER BY u.UserNo;
 END
@@ -350,7 +351,7 @@ GO
 CREATE PROCEDURE smart.example_ClaimFigures
 AS
 BEGIN
-    SELECT ClaimID, CONCAT('$', ClaimAmount) AS Amount,
+    SELECT ClaimID, CONCAT('$', ClaimAmount) AS Amount, ClaimAmount AS Paid,
            CONCAT(ROUND(100.0 * ClaimAmount / (SELECT SUM(ClaimAmount) FROM smart.sam3_Claim), 1), '%') AS Share
     FROM smart.sam3_Claim
     ORDER BY ClaimID;

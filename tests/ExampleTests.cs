@@ -60,12 +60,14 @@ namespace SAM3.Tests
         {
             Db.Execute("UPDATE smart.sam3_E2E_Audit SET AuditorNo = 3 WHERE AuditNo IN (6, 7)");
             var site = Open();
-            var summary = Db.Query("SELECT SUM(Audits), AVG(Claims) FROM (SELECT (SELECT COUNT(*) FROM smart.sam3_E2E_Audit a WHERE a.AuditorNo = u.UserNo) AS Audits, (SELECT COUNT(*) FROM smart.sam3_Claim c WHERE c.AuditorNo = u.UserNo) AS Claims FROM smart.sam_Master_UserList u)").Rows[0];
+            var summary = Db.Query("SELECT SUM(Audits), AVG(Claims), (SELECT SUM(ClaimAmount) FROM smart.sam3_Claim WHERE AuditorNo IS NOT NULL) FROM (SELECT (SELECT COUNT(*) FROM smart.sam3_E2E_Audit a WHERE a.AuditorNo = u.UserNo) AS Audits, (SELECT COUNT(*) FROM smart.sam3_Claim c WHERE c.AuditorNo = u.UserNo) AS Claims FROM smart.sam_Master_UserList u)").Rows[0];
             string average = Math.Round(Convert.ToDecimal(summary[1]), 2).ToString();
             var footer = Regex.Matches(Regex.Match(site.Html, "<tr[^>]*>(?:(?!<tr).)*?</tr>\\s*</table>\\s*</div>\\s*<div>\\s*<table[^>]*id=\"dv_Auditor\"", RegexOptions.Singleline).Value, "<td[^>]*>(.*?)</td>").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
-            Assert.Equal(new[] { "&nbsp;", summary[0].ToString(), average, "", average }, footer.Take(5));
+            // Amounts shown with group separators, such as 1,295.50, count towards the total.
+            string amount = Convert.ToDecimal(summary[2]).ToString("0.00");
+            Assert.Equal(new[] { "&nbsp;", summary[0].ToString(), average, "", average, amount }, footer.Take(6));
             Assert.Contains("<th title=\"Auditor&#39;s full name\" scope=\"col\">Auditor</th>", site.Html);
-            Assert.Contains("<th title=\"Claims as links\" scope=\"col\">Claim links</th>", site.Html);
+            Assert.Contains("<th title=\"Claims as links\" scope=\"col\">Claims</th>", site.Html);
         }
 
         [Fact]
@@ -78,7 +80,8 @@ namespace SAM3.Tests
             Assert.Contains("filename=AuditorSummary.xlsx", string.Join("", site.Last.Content.Headers.GetValues("Content-Disposition")));
             var sheet = Xlsx(site.Last.Content.ReadAsByteArrayAsync().Result);
             Assert.Contains("<t>Alice Smith</t>", sheet);
-            Assert.Contains("<t>Claim links</t>", sheet);
+            // Both columns headed "Claims" are in the sheet, beside Auditor, Audits, Errors and Amount.
+            Assert.Equal(6, Regex.Matches(Regex.Match(sheet, "<row r=\"1\".*?</row>").Value, "<c ").Count);
 
             site = Open();
             var details = Regex.Match(site.Html, "id=\"dv_Auditor\".*?</table>", RegexOptions.Singleline).Value;
@@ -88,6 +91,8 @@ namespace SAM3.Tests
             sheet = Xlsx(site.Last.Content.ReadAsByteArrayAsync().Result);
             Assert.Contains("<t>EmailAddress</t>", sheet);
             Assert.Contains("<t>alice.smith@example.com</t>", sheet);
+            // A templated row whose radio list has nothing chosen exports with an empty value.
+            Assert.Contains("<t>Reviewed</t>", sheet);
         }
 
         [Fact]
@@ -103,6 +108,8 @@ namespace SAM3.Tests
             site.PostBack(button: "bt_PageToExcel");
             Assert.Equal("ClaimFigures.xls", site.Last.Content.Headers.ContentDisposition.FileName);
             Assert.Contains("Claim figures", site.Html);
+            // The radio list with nothing chosen leaves no text and no input.
+            Assert.Matches("Reviewed:\\s*</div>", site.Html);
             Assert.Contains("<td>C1002</td>", site.Html);
 
             site = Open();
@@ -140,7 +147,7 @@ namespace SAM3.Tests
         {
             var site = Open();
             site.PostBack(button: "bt_CountTotal");
-            Assert.Contains("<td>&nbsp;</td><td>$1703.75</td><td>100%</td>", Regex.Replace(site.Html, "\\s+<", "<"));
+            Assert.Contains("<td>&nbsp;</td><td>$1703.75</td><td>100%</td><td>1703.75</td>", Regex.Replace(site.Html, "\\s+<", "<"));
         }
 
         [Fact]

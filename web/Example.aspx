@@ -38,12 +38,20 @@
                 <telririx:PhoenixBoundField DataField="Audits" HeaderText="Audits" CalculateFooter="true" HeaderToolTip="E2E audits assigned" />
                 <telririx:PhoenixBoundField DataField="Claims" HeaderText="Claims" CalculateFooterAverage="true" />
                 <telririx:PhoenixBoundField DataField="Errors" HeaderText="Errors" CalculateFooter="true" HideIfZero="true" />
-                <telririx:PhoenixButtonField DataTextField="Claims" HeaderText="Claim links" CommandName="Claims"
+                <telririx:PhoenixButtonField DataTextField="Claims" HeaderText="Claims" CommandName="Claims"
                     CalculateFooterAverage="true" HeaderToolTip="Claims as links" />
+                <telririx:PhoenixBoundField DataField="Amount" HeaderText="Amount" DataFormatString="{0:N2}" CalculateFooter="true" />
                 <telririx:PhoenixCommandField ShowSelectButton="true" ButtonType="Button" />
             </Columns>
         </telririx:PhoenixGridView>
-        <telririx:PhoenixDetailsView ID="dv_Auditor" runat="server" ShowExcel="true" ExcelName="Auditor" AutoGenerateRows="true" />
+        <telririx:PhoenixDetailsView ID="dv_Auditor" runat="server" ShowExcel="true" ExcelName="Auditor" AutoGenerateRows="true">
+            <Fields>
+                <asp:TemplateField HeaderText="Reviewed">
+                    <ItemTemplate><asp:RadioButtonList ID="rbl_Reviewed" runat="server" RepeatLayout="Flow" RepeatDirection="Horizontal">
+                        <asp:ListItem>Yes</asp:ListItem><asp:ListItem>No</asp:ListItem></asp:RadioButtonList></ItemTemplate>
+                </asp:TemplateField>
+            </Fields>
+        </telririx:PhoenixDetailsView>
         <asp:DropDownList ID="dd_Codes" runat="server" />
         <asp:ListBox ID="lb_Numbers" runat="server" />
         <asp:Button ID="bt_SqlError" runat="server" Text="Call a procedure with a wrong parameter" OnClick="bt_SqlError_Click" />
@@ -68,8 +76,11 @@
                     <asp:BoundField DataField="ClaimID" HeaderText="Claim" />
                     <asp:BoundField DataField="Amount" HeaderText="Amount" />
                     <asp:BoundField DataField="Share" HeaderText="Share" />
+                    <asp:BoundField DataField="Paid" HeaderText="Paid" DataFormatString="{0:N2}" />
                 </Columns>
             </asp:GridView>
+            Reviewed: <asp:RadioButtonList ID="rbl_FiguresReviewed" runat="server" RepeatLayout="Flow" RepeatDirection="Horizontal">
+                <asp:ListItem>Yes</asp:ListItem><asp:ListItem>No</asp:ListItem></asp:RadioButtonList>
         </asp:Panel>
         <asp:Button ID="bt_CountTotal" runat="server" Text="Count totals" OnClick="bt_CountTotal_Click" />
         <asp:Button ID="bt_GridToExcel" runat="server" Text="Grid to .xls" OnClick="bt_GridToExcel_Click" />

@@ -54,15 +54,16 @@ public class ModulesForGridview
                     }
 
                     // NewPageIndex stays -1 until the value is found, so the search stops at the page
-                    // that holds it. Errors, including a row without the named LinkButton, are
-                    // swallowed.
+                    // that holds it. Errors, including a row without the named LinkButton, are kept
+                    // in ErrrorMessage.
                     if (NewPageIndex != -1) { break; }
                 }
             }
 
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            ErrrorMessage = ex.Message;
         }
 
 	}

@@ -51,7 +51,7 @@ public class UtilsForGridview
                         // from the last row of the column.
                         isCurrency = value.StartsWith("$");
                         isPercentage = value.EndsWith("%");
-                        isNumericValue = isNumeric(value, NumberStyles.Float);
+                        isNumericValue = isNumeric(value, NumberStyles.Float | NumberStyles.AllowThousands);
                         if (isCurrency || isPercentage || isNumericValue)
                         {
                             // A link showing 0 is disabled, so a zero count cannot be clicked.
@@ -160,10 +160,11 @@ public class UtilsForGridview
     private static void PrepareControlForExport(Control control)
     {
         // Removing a control and inserting a literal at the same index keeps i in step. When a
-        // control is only removed, the next sibling is skipped.
+        // control is only removed, i steps back so that the next sibling is not skipped.
         for (int i = 0; i < control.Controls.Count; i++)
         {
             Control current = control.Controls[i];
+            int count = control.Controls.Count;
             if (current.Visible)
             {
                 if (current is CustomValidator)
@@ -189,8 +190,8 @@ public class UtilsForGridview
                 else if (current is DropDownList)
                 {
                     control.Controls.Remove(current);
-                    // Throws when the list has no selected item.
-                    control.Controls.AddAt(i, new LiteralControl(((DropDownList)current).SelectedItem.Text));
+                    // A list without items has no selected item and leaves no text.
+                    control.Controls.AddAt(i, new LiteralControl(((DropDownList)current).SelectedItem == null ? "" : ((DropDownList)current).SelectedItem.Text));
                 }
                 else if (current is Image)
                 {
@@ -220,6 +221,11 @@ public class UtilsForGridview
             if (current.HasControls())
             {
                 PrepareControlForExport(current);
+            }
+
+            if (control.Controls.Count < count)
+            {
+                i--;
             }
         }
     }

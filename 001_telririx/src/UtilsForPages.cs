@@ -64,6 +64,7 @@ public class UtilsForPages
         for (int i = 0; i < control.Controls.Count; i++)
         {
             Control current = control.Controls[i];
+            int count = control.Controls.Count;
             if (current.Visible)
             {
                 if (current is CustomValidator) 
@@ -101,12 +102,13 @@ public class UtilsForPages
                 else if (current is DropDownList)
                 {
                     control.Controls.Remove(current);
-                    control.Controls.AddAt(i, new LiteralControl(((DropDownList)current).SelectedItem.Text));
+                    control.Controls.AddAt(i, new LiteralControl(((DropDownList)current).SelectedItem == null ? "" : ((DropDownList)current).SelectedItem.Text));
                 }
                 else if (current is RadioButtonList)
                 {
                     control.Controls.Remove(current);
-                    control.Controls.AddAt(i, new LiteralControl(((RadioButtonList)current).SelectedItem.Text));
+                    // Nothing selected leaves no text.
+                    control.Controls.AddAt(i, new LiteralControl(((RadioButtonList)current).SelectedItem == null ? "" : ((RadioButtonList)current).SelectedItem.Text));
                 }
                 else if (current is Image)
                 {
@@ -158,6 +160,12 @@ public class UtilsForPages
           if (current.HasControls())
           {
             PrepareControlForExport(current);
+          }
+
+          // A control removed with nothing in its place leaves its next sibling at index i.
+          if (control.Controls.Count < count)
+          {
+            i--;
           }
         }
     }

@@ -23,7 +23,8 @@ namespace telririx
     public class CodeListCheckBoxList : CheckBoxList
     {
 
-        private string samConnectionString;
+        //set the default connection-string
+        private string samConnectionString = PhoenixUtils.MyConnectionString;
         private string samCategoryValue;
         private string samExtraCondition;
 
@@ -129,7 +130,7 @@ namespace telririx
                 //build the sql-string based on the properties from the *.aspx, can also be build in *.aspx code-behind or query-string or session-var
                 strSQL = strSQL + string.Format("SELECT {0}, {1} FROM smart"+".sam_System_CodeList  Where LookUpCategory =@CategoryValue and Status = 1 {2} ", this.DataTextField, this.DataValueField, samExtraCondition);
 
-                base.DataSource = GetDataSet(strSQL, PhoenixUtils.MyConnectionString, new SqlParameter("@CategoryValue", samCategoryValue));
+                base.DataSource = GetDataSet(strSQL, samConnectionString, new SqlParameter("@CategoryValue", samCategoryValue));
 
                 //bind the dd
                 base.DataBind();
@@ -189,7 +190,7 @@ namespace telririx
                 errMsg = errMsg + ", DataValueField";
             }
 
-            if (samCategoryValue.Trim() == "")
+            if ((samCategoryValue ?? "").Trim() == "")
             {
                 errMsg = errMsg + ", CategoryValue";
             }

@@ -90,10 +90,8 @@ namespace telririx
                 // Check if the essential properties are set
                 Check();
 
-                // HeaderText is read through its field without a null check, so it must be set,
-                // even to an empty string, before binding. When it has text, it becomes a first
-                // row with value -1.
-                if (samHeaderText.Length > 0)
+                // When HeaderText has text, it becomes a first row with value -1.
+                if (samHeaderText != null && samHeaderText.Length > 0)
                 {
                     SQLString = string.Format("SELECT @HeaderText As {0}, '-1' As {1} UNION ", this.DataTextField, this.DataValueField);
                     parameters.Add(new SqlParameter("@HeaderText", HeaderText));
@@ -117,7 +115,7 @@ namespace telririx
                 // DataTextField, DataValueField and ExtraCondition are put into the SQL text as
                 // they are. Only the header text, the show-all text and the category are sent as
                 // parameters.
-                SQLString += string.Format("SELECT {0}, {1} as LookupCode FROM [smart].[sam_System_CodeList] Where LookUpCategory = @CategoryValue and Status = 1 {2} ",
+                SQLString += string.Format("SELECT {0}, {1} FROM [smart].[sam_System_CodeList] Where LookUpCategory = @CategoryValue and Status = 1 {2} ",
                     this.DataTextField,
                     this.DataValueField,
                     samExtraCondition);
@@ -162,14 +160,14 @@ namespace telririx
 
         /// <summary>
         /// Collects every missing required property into one message and throws it as an
-        /// ApplicationException. A null CategoryValue throws a NullReferenceException instead.
+        /// ApplicationException.
         /// </summary>
         private void Check()
         {
             string ErrorMessage = "";
             if (this.DataTextField.Trim() == "") ErrorMessage += "DataTextField " ;
             if (this.DataValueField.Trim() == "") ErrorMessage += "DataValueField ";
-            if (samCategoryValue.Trim() == "") ErrorMessage += "CategoryValue";
+            if ((samCategoryValue ?? "").Trim() == "") ErrorMessage += "CategoryValue";
 
             if (ErrorMessage != "")
             {

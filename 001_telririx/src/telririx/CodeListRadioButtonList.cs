@@ -197,7 +197,7 @@ namespace telririx
                 errMsg = errMsg + ", DataValueField";
             }
 
-            if (this.samCategoryValue.Trim() == "")
+            if ((this.samCategoryValue ?? "").Trim() == "")
             {
                 errMsg = errMsg + ", CategoryValue";
             }

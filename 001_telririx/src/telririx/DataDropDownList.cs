@@ -186,7 +186,11 @@ namespace telririx
             //check
             Check();
 
-            samConnectionString = PhoenixUtils.MyConnectionString;
+            // The shared audit connection, unless the page set its own.
+            if ((samConnectionString == "") || (samConnectionString == null))
+            {
+                samConnectionString = PhoenixUtils.MyConnectionString;
+            }
 
             //Add optional 'HeaderText' - must have
             if ((samHeaderText != "") && (samHeaderText != null))
@@ -210,10 +214,11 @@ namespace telririx
             }
 
             //------- build the basic SQL -------
-            // does textfield = valuefield?
+            // does textfield = valuefield? then the one column is selected as both, so that it
+            // lines up with the two columns of the header and show-all rows.
             if (this.DataTextField == this.DataValueField)
             {
-                strSQL = strSQL + string.Format("SELECT distinct {0} FROM {1}", base.DataTextField, samDataTable);
+                strSQL = strSQL + string.Format("SELECT distinct {0}, {0} FROM {1}", base.DataTextField, samDataTable);
             }
             else
             {
@@ -279,7 +284,7 @@ namespace telririx
             errMsg = errMsg + ", DataValueField";
         }
 
-        if (samDataTable.Trim() == "")
+        if ((samDataTable ?? "").Trim() == "")
         {
             errMsg = errMsg + ", DataTable";
         }

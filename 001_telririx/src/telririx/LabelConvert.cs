@@ -34,7 +34,7 @@ namespace telririx
 
             set
             {
-                ViewState["Text"] = value.Replace("\n", "<br>");
+                ViewState["Text"] = value == null ? null : value.Replace("\n", "<br>");
             }
 
         }

@@ -19,7 +19,7 @@ namespace telririx
 
             if ((ConfirmMessage != null) && (ConfirmMessage != ""))
             {
-                this.OnClientClick = "if(confirm('" + ConfirmMessage + "')){" + this.OnClientClick + "}else{return false}";
+                this.OnClientClick = "if(confirm('" + HttpUtility.JavaScriptStringEncode(ConfirmMessage) + "')){" + this.OnClientClick + "}else{return false}";
             }
 
             //no point running this if there is no validation group pass

@@ -141,9 +141,8 @@ namespace telririx
                             }
                             else if (val is RadioButtonList)
                             {
-                                // Throws when nothing is selected, because SelectedItem is then
-                                // null.
-                                value = (val as RadioButtonList).SelectedItem.Text;
+                                // Nothing selected leaves the value empty.
+                                value = (val as RadioButtonList).SelectedItem == null ? "" : (val as RadioButtonList).SelectedItem.Text;
                             }
                             else if (val is RadioButton)
                             {
@@ -196,6 +195,7 @@ namespace telririx
             var allRange = workSheet.Cells[1, 1, workSheet.Dimension.Rows, workSheet.Dimension.Columns];
             allRange.Style.WrapText = true;
 
+            using (excel)
             using (var memoryStream = new MemoryStream())
             {
                 HttpContext.Current.Response.ContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";

@@ -85,8 +85,8 @@ namespace telririx
 
                             // Cells that do not parse as a number (for example "&nbsp;" or text)
                             // are skipped rather than failing the sum. Parsing uses the current
-                            // culture, so decimal separators follow the request culture.
-                            if (isNumeric(val, System.Globalization.NumberStyles.Float))
+                            // culture, so decimal and group separators follow the request culture.
+                            if (isNumeric(val, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands))
                             {
                                 FooterRow.Cells[index].Text = Convert.ToString(Convert.ToDecimal(FooterRow.Cells[index].Text)
                                                             + Convert.ToDecimal(val));
@@ -125,7 +125,7 @@ namespace telririx
                                 val = ((LinkButton)row.Cells[indexOfColumn].Controls[0]).Text;
                             }
 
-                            if (isNumeric(val, System.Globalization.NumberStyles.Float))
+                            if (isNumeric(val, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands))
                             {
                                 FooterRow.Cells[indexOfColumn].Text = Convert.ToString(Convert.ToDecimal(FooterRow.Cells[indexOfColumn].Text)
                                                             + Convert.ToDecimal(val));
@@ -365,6 +365,7 @@ namespace telririx
             ExcelRange allCells = ws.Cells[1, 1, ws.Dimension.Rows, ws.Dimension.Columns];
             allCells.Style.WrapText = true;
 
+            using (pack)
             using (MemoryStream ms = new MemoryStream())
             {
                 HttpContext.Current.Response.ContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
@@ -383,8 +384,8 @@ namespace telririx
 
 
         /// <summary>
-        /// Converts one grid row into a table row: header rows add columns, other rows fill cells
-        /// in order of visible cells.
+        /// Converts one grid row into a table row: header rows add columns, captioned with the header
+        /// text (which two columns may share), other rows fill cells in order of visible cells.
         /// </summary>
         private static void SetRowForExcel(GridViewRow row, DataTable dt)
         {
@@ -424,7 +425,8 @@ namespace telririx
                             }
                             else if (control is DropDownList)
                             {
-                                cellText = ((DropDownList)control).SelectedItem.Text;
+                                if (((DropDownList)control).SelectedItem != null)
+                                    cellText = ((DropDownList)control).SelectedItem.Text;
                             }
                             else if (control is RadioButtonList)
                             {
@@ -451,7 +453,7 @@ namespace telririx
                         }
                         if (row.RowType == DataControlRowType.Header)
                         {
-                            dt.Columns.Add(cellText);
+                            dt.Columns.Add().Caption = cellText;
                         }
                         else
                         {
@@ -464,7 +466,7 @@ namespace telririx
                         String cellText = cell.Text.Replace("&nbsp;", "");
                         if (row.RowType == DataControlRowType.Header)
                         {
-                            dt.Columns.Add(cellText);
+                            dt.Columns.Add().Caption = cellText;
                         }
                         else
                         {

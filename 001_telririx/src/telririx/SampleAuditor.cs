@@ -203,7 +203,11 @@ namespace telririx
                 //check
                 Check();
 
-                samConnectionString = PhoenixUtils.MyConnectionString;
+                // The shared audit connection, unless the page set its own.
+                if ((samConnectionString == "") || (samConnectionString == null))
+                {
+                    samConnectionString = PhoenixUtils.MyConnectionString;
+                }
 
                 strSQL = "Select UserNo, FullName from [smart].[sem_qry_SammpleAuditor] where SampleNo=@SampleNo ";
                 base.DataSource = GetDataSet(strSQL, samConnectionString, new SqlParameter("@SampleNo", SampleNo ?? ""));
@@ -260,7 +264,7 @@ namespace telririx
                 errMsg = errMsg + ", DataValueField";
             }
 
-            if (samDataTable.Trim() == "")
+            if ((samDataTable ?? "").Trim() == "")
             {
                 errMsg = errMsg + ", DataTable";
             }

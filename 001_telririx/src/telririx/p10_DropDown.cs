@@ -122,18 +122,18 @@ namespace telririx
                 try
                 {
                     //build the query string for p10 records only and where lookcat is dynamic
-                    strSQL = string.Format("SELECT {0}, {1} as LookupNo FROM {2} Where LookUpCategory =@CategoryValue {3}", this.DataTextField, this.DataValueField, samDataTable, samExtraCondition);
+                    strSQL = string.Format("SELECT {0}, {1} FROM {2} Where LookUpCategory =@CategoryValue {3}", this.DataTextField, this.DataValueField, samDataTable, samExtraCondition);
 
                     //when DataTable is smart.p10_CodeList then sort by SortOrder
                     if (string.Equals(samDataTable, "smart.p10_CodeList", StringComparison.OrdinalIgnoreCase) &&
-                        !strSQL.Contains("order by"))
+                        !strSQL.ToLower().Contains("order by"))
                     {
                            strSQL = strSQL + " order by SortOrder";
                     }
 
                     //changed made for sorting alphabetical order when dataTable = "smart.p10_qry_ProcessorName";
                     if (string.Equals(samDataTable, "smart.p10_qry_ProcessorName", StringComparison.OrdinalIgnoreCase)
-                            && !strSQL.Contains("order by"))
+                            && !strSQL.ToLower().Contains("order by"))
                         {
                             strSQL = strSQL + " order by LookUpTitle";
                         }

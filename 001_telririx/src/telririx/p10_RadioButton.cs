@@ -67,7 +67,7 @@ namespace telririx
                 // DataTable, the field names and ExtraCondition are inserted straight into the SQL
                 // text, while only the category is sent as a parameter. ExtraCondition is appended
                 // after the status filter, so it has to start with its own "and".
-                SQL = String.Format("SELECT {0}, {1} as LookupNo FROM {2} Where LookUpCategory = @LookUpCategory and CurrentStatus = 1 {3}", DataTextField, DataValueField, samDataTable, samExtraCondition);
+                SQL = String.Format("SELECT {0}, {1} FROM {2} Where LookUpCategory = @LookUpCategory and CurrentStatus = 1 {3}", DataTextField, DataValueField, samDataTable, samExtraCondition);
                 this.DataSource = GetDataSet(SQL, MyConnectionString, samCategoryValue);
                 base.DataBind();
             }
