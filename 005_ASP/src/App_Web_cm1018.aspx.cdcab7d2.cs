@@ -288,7 +288,7 @@ namespace ASP {
         /// Sends one stored-procedure call per member row whose transfer box has non-blank text;
         /// rows left blank are skipped. Each call returns one scalar, and the scalars are joined
         /// into lbl_Result. Example: results "A" and "B" give " A, B," and then " A, B - Audits
-        /// Transfered Successfully".
+        /// Transfered Successfully". When no call was sent, the result stays empty.
         /// </summary>
         protected void bt_Transfer_Command(object sender, CommandEventArgs e) {
             // Throws if the session has no "SAMUserNo" entry, because ToString is called on the
@@ -344,11 +344,13 @@ namespace ASP {
             // Rebinds the location grid so its figures reflect the transfers just made.
             gv_TransferLocation.DataBind();
             // Drops the trailing comma left by the loop. When no row had input, the text stays
-            // empty and only the success suffix is shown.
+            // empty.
             lbl_Result.Text = lbl_Result.Text.TrimEnd(',');
-            // This suffix is appended even when no transfer ran or the command name was not
-            // "Transfer".
-            lbl_Result.Text += " - Audits Transfered Successfully";
+            // The success suffix follows only the results of transfers that ran.
+            if (lbl_Result.Text != "")
+            {
+                lbl_Result.Text += " - Audits Transfered Successfully";
+            }
             lbl_Result.Visible = true;
         }
         
