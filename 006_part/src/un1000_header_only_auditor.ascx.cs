@@ -27,6 +27,7 @@ public class SAM3_Control_UN1000_Header_Only_Auditor : System.Web.UI.UserControl
     {
         // Hidden fields post back with the form, so these values survive postbacks.
         this.hf_UniqueClaimNo.Value = uniqueclaimno;
+        this.hf_AuditStageNo.Value = auditstageno;
         this.hf_SampleTypeNo.Value = sampletypeno;
         this.hf_GroupNo.Value = groupno;
 
