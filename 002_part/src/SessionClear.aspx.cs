@@ -41,9 +41,13 @@ public partial class CM0002 : System.Web.UI.Page
             myCommand1.Parameters.Add(new SqlParameter("@UserNo", SqlDbType.Int, 32));
             myCommand1.Parameters["@UserNo"].Value = Session["SamUserNo"].ToString();
 
-            myCommand1.Connection.Open();
-            myCommand1.ExecuteNonQuery();
-            myCommand1.Connection.Close();
+            // Disposing closes the connection even when the insert fails.
+            using (objSQLConn1)
+            {
+                myCommand1.Connection.Open();
+                myCommand1.ExecuteNonQuery();
+                myCommand1.Connection.Close();
+            }
 
             // This only drops cookies already queued on this response; browser cookies stay until
             // overwritten.
