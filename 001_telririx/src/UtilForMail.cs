@@ -29,8 +29,10 @@ public class UtilForMail
             Subject = "[Receiver Email Address Not Found] " + Subject;
         }
 
-        Body += "<br/><html><body><table table style=\"font-size: 11px; font-family:Verdana; color:red; font-style:italic\" >" +
-                "<tr><td>Please do not respond to this e-mail message, this box is not monitored. If you have a question please forward it to the SAM 3 Questions e-mail box. </td></tr></table></body></html>";
+        string notice = "Please do not respond to this e-mail message, this box is not monitored. If you have a question please forward it to the SAM 3 Questions e-mail box. ";
+        // A plain-text mail gets the notice as text, since it would show the markup as it is.
+        Body += IsBodyHtml ? "<br/><html><body><table table style=\"font-size: 11px; font-family:Verdana; color:red; font-style:italic\" >" +
+                "<tr><td>" + notice + "</td></tr></table></body></html>" : "\r\n\r\n" + notice;
 
 
         message.IsBodyHtml = IsBodyHtml;
@@ -40,7 +42,9 @@ public class UtilForMail
         if (FromAddress.Trim().Length > 0 && FromAddress != ToAddress)
             message.CC.Add(FromAddress);
 
-        smtp.Send(message);
+        using (message)
+        using (smtp)
+            smtp.Send(message);
     }
 
     static string Get_ToAddress(string ToUserNo)
@@ -54,6 +58,7 @@ public class UtilForMail
             MyCommand.Connection.Open();
             MyCommand.Parameters.AddWithValue("@UserNo", ToUserNo);
 
+            using (MyConnection)
             using (System.Data.SqlClient.SqlDataReader MyReader = MyCommand.ExecuteReader(CommandBehavior.CloseConnection))
             {
                 MyReader.Read();
