@@ -117,7 +117,6 @@ public partial class CM1002 : System.Web.UI.Page
         TreeNode tn = new TreeNode();
 
         TreeNode currParentNode = tn;
-        System.Web.UI.WebControls.TreeNode temp_currParentNode;
         TreeNode temp_tn;
 
         int currLow = 0;
@@ -156,8 +155,6 @@ public partial class CM1002 : System.Web.UI.Page
             // is just its title.
             if ((depth != 1 && depth != 0) || temp_tn.Text == "Logout")
             {
-                tempUrl = "";
-
                 // A URL that already has a query string gets "&MenuTitle=". Otherwise it gets
                 // "?MenuTitle=". A "?" at index 0 counts as no query string.
                 if (dr[5].ToString().IndexOf("?") > 0)
@@ -204,8 +201,7 @@ public partial class CM1002 : System.Web.UI.Page
             else
             {
                 tn = temp_tn;
-                temp_currParentNode = tn;
-                currParentNode = temp_currParentNode;
+                currParentNode = tn;
                 currLow = depth;
             }
         }

@@ -250,7 +250,7 @@ namespace ASP {
         /// </summary>
         new protected global::System.Web.HttpApplication ApplicationInstance {
             get {
-                return ((global::System.Web.HttpApplication)(this.Context.ApplicationInstance));
+                return this.Context.ApplicationInstance;
             }
         }
         
@@ -261,15 +261,14 @@ namespace ASP {
         }
         
         protected void gv_TransferLocation_RowCommand(object sender, GridViewCommandEventArgs e) {
-            GridView grid = gv_TransferLocation;
             // CommandArgument carries the row index of the clicked row, and that index is used as
             // the grid's selected index. A non-numeric argument throws here.
             int rowIndex = Convert.ToInt32(e.CommandArgument.ToString());
-            grid.SelectedIndex = rowIndex;
+            gv_TransferLocation.SelectedIndex = rowIndex;
             // SelectedDataKey depends on SelectedIndex, which is set on the line above, so these
             // two lines must stay in this order. "TransferByLocationTitle" must be listed in the
             // grid's DataKeyNames.
-            lbl_TrasnferByLocationTitle.Text = grid.SelectedDataKey["TransferByLocationTitle"].ToString();
+            lbl_TrasnferByLocationTitle.Text = gv_TransferLocation.SelectedDataKey["TransferByLocationTitle"].ToString();
             // Clears the old items before binding so that groups from a previously chosen location
             // are not kept.
             ddl_BuddyGroup.Items.Clear();

@@ -226,7 +226,7 @@ public class DashboardPage : System.Web.UI.Page, System.Web.SessionState.IRequir
                     <ul class='navbar-nav mr-auto'>");
 
         sbNav.Replace("{env}", environment);
-        sbNav.Replace("{appLink}", showSAM && showACCLAIM != false ? "<a class='navbar-brand dropdown-toggle' href='#' id='navbarDropdownMenuLink' data-toggle='dropdown' aria-haspopup='true' aria-expanded='false'>{appName}</a>" : "<a class='navbar-brand'>{appName}</a>");
+        sbNav.Replace("{appLink}", showSAM && showACCLAIM ? "<a class='navbar-brand dropdown-toggle' href='#' id='navbarDropdownMenuLink' data-toggle='dropdown' aria-haspopup='true' aria-expanded='false'>{appName}</a>" : "<a class='navbar-brand'>{appName}</a>");
         sbNav.Replace("{appName}", HttpUtility.HtmlEncode(hf_App.Value));
         sbNav.Replace("{sam3Enabled}", hf_App.Value == "SAM3" ? "disabled" : "");
         sbNav.Replace("{acclaimEnabled}", hf_App.Value == "ACCLAIM" ? "disabled" : "");

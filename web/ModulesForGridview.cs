@@ -44,7 +44,7 @@ public class ModulesForGridview
 
                     foreach (GridViewRow gvr in gv.Rows)
                     {
-                        if (((LinkButton)gvr.FindControl(columnId)).Text.Trim().ToString() == SelectedValue.Trim())
+                        if (((LinkButton)gvr.FindControl(columnId)).Text.Trim() == SelectedValue.Trim())
                         {
                             NewPageIndex = i;
                             NewRowIndex = gvr.RowIndex;

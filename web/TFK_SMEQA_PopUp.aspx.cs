@@ -91,8 +91,7 @@ public partial class TFK_SMEQA_PopUp : System.Web.UI.Page
     #region "File Method"
     protected void gvFilelist_OnSelectedIndexChanged(object sender, EventArgs e)
     {
-        SqlDataSource ds = sql_FileUpload;
-        DataView view = (DataView)ds.Select(DataSourceSelectArguments.Empty);
+        DataView view = (DataView)sql_FileUpload.Select(DataSourceSelectArguments.Empty);
         byte[] content = (byte[])view[0]["FileContent"];
         Response.Clear();
         Response.AddHeader("Content-Disposition", "attachment;filename=" + view[0]["FileName"].ToString());

@@ -128,7 +128,7 @@ namespace telririx
                 Check();
 
                 //build the sql-string based on the properties from the *.aspx, can also be build in *.aspx code-behind or query-string or session-var
-                strSQL = strSQL + string.Format("SELECT {0}, {1} FROM smart"+".sam_System_CodeList  Where LookUpCategory =@CategoryValue and Status = 1 {2} ", this.DataTextField, this.DataValueField, samExtraCondition);
+                strSQL = strSQL + string.Format("SELECT {0}, {1} FROM smart.sam_System_CodeList  Where LookUpCategory =@CategoryValue and Status = 1 {2} ", this.DataTextField, this.DataValueField, samExtraCondition);
 
                 base.DataSource = GetDataSet(strSQL, samConnectionString, new SqlParameter("@CategoryValue", samCategoryValue));
 

@@ -180,7 +180,6 @@ namespace telririx
 
         private static void ExportListUsingEPPlus(string fileName, DataTable table)
         {
-            ExcelTextFormat f = new ExcelTextFormat();
             ExcelPackage excel = new ExcelPackage();
             var workSheet = excel.Workbook.Worksheets.Add("Sheet1");
             workSheet.Cells[1, 1].LoadFromDataTable(table, true);

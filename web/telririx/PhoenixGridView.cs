@@ -203,7 +203,7 @@ namespace telririx
         public String ExcelName {
             get 
             {
-                return ((String)ViewState["ExcelName"] == null) ? "EXCEL" : (String)ViewState["ExcelName"]; ;
+                return (String)ViewState["ExcelName"] ?? "EXCEL";
             }
             set 
             {
@@ -284,8 +284,7 @@ namespace telririx
         {
             // Columns are hidden on the live grid before exporting; columns with an empty header
             // are dropped as well as those with the hideGridColumn style.
-            GridView gv = this;
-            foreach (System.Web.UI.WebControls.DataControlField column in gv.Columns)
+            foreach (System.Web.UI.WebControls.DataControlField column in Columns)
             {
                 if (column.ItemStyle.CssClass.Contains("hideGridColumn") || column.HeaderText == "")
                 {
@@ -293,7 +292,7 @@ namespace telririx
                 }
             }
 
-            ExportToExcel(gv, ExcelName, ExcelIncludeFooter);
+            ExportToExcel(this, ExcelName, ExcelIncludeFooter);
         }
 
         /// <summary>
