@@ -226,43 +226,43 @@ public partial class CM1002 : System.Web.UI.Page
 
     private string getAgent()
     {
-        string BrowserType = Request.UserAgent;
+        string userAgent = Request.UserAgent;
         string Result = "";
 
         // Order matters. Edge agents also contain "Chrome/" and "Safari/", and Chrome agents
         // contain "Safari/". Example: "... Chrome/120.0.6099 Safari/537.36" gives "Chrome : 120".
         // If nothing matches, the result is empty.
-        if (BrowserType.IndexOf("Edg/") > -1)
+        if (userAgent.IndexOf("Edg/") > -1)
         {
-            Result = "Edge : " + BrowserType.Split(new[] { "Edg/" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Edge : " + userAgent.Split(new[] { "Edg/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("Edge/") > -1)
+        else if (userAgent.IndexOf("Edge/") > -1)
         {
-            Result = "Edge : " + BrowserType.Split(new[] { "Edge/" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Edge : " + userAgent.Split(new[] { "Edge/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("Chrome/") > -1)
+        else if (userAgent.IndexOf("Chrome/") > -1)
         {
-            Result = "Chrome : " + BrowserType.Split(new[] { "Chrome/" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Chrome : " + userAgent.Split(new[] { "Chrome/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("Safari/") > -1)
+        else if (userAgent.IndexOf("Safari/") > -1)
         {
-            Result = "Safari : " + BrowserType.Split(new[] { "Safari/" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Safari : " + userAgent.Split(new[] { "Safari/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("Firefox/") > -1)
+        else if (userAgent.IndexOf("Firefox/") > -1)
         {
-            Result = "Firefox : " + BrowserType.Split(new[] { "Firefox/" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Firefox : " + userAgent.Split(new[] { "Firefox/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("rv:") > -1)
+        else if (userAgent.IndexOf("rv:") > -1)
         {
-            Result = "Internet Explorer : " + BrowserType.Split(new[] { "rv:" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Internet Explorer : " + userAgent.Split(new[] { "rv:" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("MSIE") > -1)
+        else if (userAgent.IndexOf("MSIE") > -1)
         {
-            Result = "Internet Explorer : " + BrowserType.Split(new[] { "MSIE" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Internet Explorer : " + userAgent.Split(new[] { "MSIE" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (BrowserType.IndexOf("Other") > -1)
+        else if (userAgent.IndexOf("Other") > -1)
         {
-            Result = "Other : " + BrowserType.Split(new[] { "Other" }, StringSplitOptions.None)[1].Split('.')[0];
+            Result = "Other : " + userAgent.Split(new[] { "Other" }, StringSplitOptions.None)[1].Split('.')[0];
         }
 
         return Result;

@@ -106,34 +106,34 @@ public class DashboardPage : System.Web.UI.Page, System.Web.SessionState.IRequir
     private static string getAgent()
     {        
 
-        string b = HttpContext.Current.Request.UserAgent;
+        string userAgent = HttpContext.Current.Request.UserAgent;
         string browserversion = "";
 
-        if (b.IndexOf("Edg/") > -1) {
-            browserversion = "Edge : " + b.Split(new string[] { "Edg/" }, StringSplitOptions.None)[1].Split('.')[0];
+        if (userAgent.IndexOf("Edg/") > -1) {
+            browserversion = "Edge : " + userAgent.Split(new string[] { "Edg/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if(b.IndexOf("Edge/")> -1) {
-            browserversion = "Edge : " + b.Split(new string[] { "Edge/" }, StringSplitOptions.None)[1].Split('.')[0];
+        else if(userAgent.IndexOf("Edge/")> -1) {
+            browserversion = "Edge : " + userAgent.Split(new string[] { "Edge/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (b.IndexOf("Chrome/") > -1) { 
-            browserversion = "Chrome : " + b.Split(new string[] { "Chrome/" }, StringSplitOptions.None)[1].Split('.')[0];
+        else if (userAgent.IndexOf("Chrome/") > -1) { 
+            browserversion = "Chrome : " + userAgent.Split(new string[] { "Chrome/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (b.IndexOf("Safari/") > -1) {
-            browserversion = "Safari : " + b.Split(new string[] { "Safari/" }, StringSplitOptions.None)[1].Split('.')[0];
+        else if (userAgent.IndexOf("Safari/") > -1) {
+            browserversion = "Safari : " + userAgent.Split(new string[] { "Safari/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (b.IndexOf("Firefox/") > -1) { 
-            browserversion = "Firefox : " + b.Split(new string[] { "Firefox/" }, StringSplitOptions.None)[1].Split('.')[0];
+        else if (userAgent.IndexOf("Firefox/") > -1) { 
+            browserversion = "Firefox : " + userAgent.Split(new string[] { "Firefox/" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (b.IndexOf("rv:") > -1) { 
-            browserversion = "Internet Explorer : " + b.Split(new string[] { "rv:" }, StringSplitOptions.None)[1].Split('.')[0];
+        else if (userAgent.IndexOf("rv:") > -1) { 
+            browserversion = "Internet Explorer : " + userAgent.Split(new string[] { "rv:" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (b.IndexOf("MSIE") > -1)
+        else if (userAgent.IndexOf("MSIE") > -1)
         {
-            browserversion = "Internet Explorer : " + b.Split(new string[] { "MSIE" }, StringSplitOptions.None)[1].Split('.')[0];
+            browserversion = "Internet Explorer : " + userAgent.Split(new string[] { "MSIE" }, StringSplitOptions.None)[1].Split('.')[0];
         }
-        else if (b.IndexOf("Other") > -1)
+        else if (userAgent.IndexOf("Other") > -1)
         {
-            browserversion = "Other : " + b.Split(new string[] { "Other" }, StringSplitOptions.None)[1].Split('.')[0];
+            browserversion = "Other : " + userAgent.Split(new string[] { "Other" }, StringSplitOptions.None)[1].Split('.')[0];
         }
         return browserversion;
     }
